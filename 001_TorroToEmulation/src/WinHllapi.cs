@@ -60,10 +60,10 @@ namespace TorroTo.Emulation {
         }
 
         /// <summary>
-        /// Last parameter string passed through SetSessionParms, kept so RestoreOptions can send it
-        /// again later.
+        /// Settings passed through SetSessionParms, kept so RestoreOptions can send them again
+        /// later.
         /// </summary>
-        SessionOptions sessionOptions = new SessionOptions();
+        TorroTo.Emulation.SessionOptions sessionOptions = new TorroTo.Emulation.SessionOptions();
         /// <summary>
         /// Letter of the connected session. It is zero after Disconnect or before any accepted
         /// Connect.
@@ -209,7 +209,7 @@ namespace TorroTo.Emulation {
 
         /// <summary>
         /// Caches the parameter string before the DLL call, so it is recorded even if the call
-        /// fails. SessionOptions.Set needs at least 17 bytes or it throws.
+        /// fails.
         /// </summary>
         internal StatusCode SetSessionParms(byte[] _data, ref ushort _len) {
             string temp = Utility.ByteArrayToString(_data);
@@ -572,8 +572,8 @@ namespace TorroTo.Emulation {
         /// Restore the editor session options.
         /// </summary>
         internal void RestoreOptions() {
-            // Rebuilds the cached 17-byte string and sends it as-is. Before any SetSessionParms,
-            // all 17 bytes are zero.
+            // Rebuilds the whole options string from the cached settings and sends it. Before any
+            // SetSessionParms, it holds the defaults.
             string options = sessionOptions.Get();
             ushort function = Functions.SET_SESSION_PARAMS;
             ushort pos = 0;

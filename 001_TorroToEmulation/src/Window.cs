@@ -59,7 +59,7 @@ namespace TorroTo.Emulation {
 
             // The outputs are written only on success. On any other code the caller's ref values
             // are left untouched.
-            if(ret == StatusCode.E_VALID_EHLLAPI) {
+            if(ret == StatusCode.Ok) {
                 status = (int)windowStatus.Status;
                 x = (int)windowStatus.Coordinates.X;
                 y = (int)windowStatus.Coordinates.Y;
@@ -94,7 +94,7 @@ namespace TorroTo.Emulation {
             // Reads into the shared coordinates field and copies out only when the call succeeds.
             StatusCode ret = GetCoordinates(sessionID, ref coordinates);
             
-            if(ret == StatusCode.E_VALID_EHLLAPI) {
+            if(ret == StatusCode.Ok) {
                 x = coordinates.X;
                 y = coordinates.Y;
                 cx = coordinates.Cx;

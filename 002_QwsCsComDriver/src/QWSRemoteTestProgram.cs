@@ -79,7 +79,7 @@ namespace QwsCsComDriver
                 sc = qws.Application.StartSession(filespec, sessionName);
                 Console.WriteLine("StartSession status code: {0}.", sc);
 
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error starting application.", sc);
                 }
@@ -96,7 +96,7 @@ namespace QwsCsComDriver
                 // new value.
                 char sessionID = 'a';
                 sc = qws.Session.Connect(sessionID);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error connecting to session.", sc);
                 }
@@ -111,11 +111,11 @@ namespace QwsCsComDriver
                 // update, and Changed means the screen was updated. Both count as success, and any
                 // other status is an error.
                 sc = qws.Session.WaitForUpdate(sessionID, 2);
-                if (sc == StatusCode.OK)
+                if (sc == StatusCode.Ok)
                 {
                     Console.WriteLine("Wait time has expired, no update.");
                 }
-                else if (sc == StatusCode.Changed)
+                else if (sc == StatusCode.PresentationSpaceChanged)
                 {
                     Console.WriteLine("Presentation space has changed.");
                 }
@@ -127,7 +127,7 @@ namespace QwsCsComDriver
                 Console.WriteLine();
                 Console.WriteLine("Testing WaitForKeyboardUnlocked method...");
                 sc = qws.Session.WaitForKeyboardUnlocked();
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error WaitForKeyboardUnlocked.", sc);
                 }
@@ -136,7 +136,7 @@ namespace QwsCsComDriver
                 Console.WriteLine();
                 Console.WriteLine("Testing TestForKeyboardUnlocked method...");
                 sc = qws.Session.TestForKeyboardUnlocked();
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error keyboard test.", sc);
                 }
@@ -148,14 +148,14 @@ namespace QwsCsComDriver
                 // unlock afterwards makes sure the host has finished responding before the screen
                 // is read.
                 sc = qws.Session.SendKeys("@E");
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error sending keys.", sc);
                 }
                 Console.WriteLine("\tOK.");
 
                 sc = qws.Session.WaitForKeyboardUnlocked();
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error WaitForKeyboardUnlocked.", sc);
                 }
@@ -171,7 +171,7 @@ namespace QwsCsComDriver
                 ScreenPosition sp = new ScreenPosition(1, 1);
 
                 sc = qws.Cursor.Get(out sp);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error getting cursor position.", sc);
                 }
@@ -182,15 +182,15 @@ namespace QwsCsComDriver
 
                 // The original cursor position is saved here so it can be set again after the Set
                 // test.
-                ushort oldRow = sp.Row;
-                ushort oldCol = sp.Column;
+                int oldRow = sp.Row;
+                int oldCol = sp.Column;
 
                 sp.Row = 11;
                 sp.Column = 44;
 
                 Console.WriteLine("Setting cursor position to {0}/{1}...", sp.Row, sp.Column);
                 sc = qws.Cursor.Set(sp);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error setting cursor position.", sc);
                 }
@@ -198,7 +198,7 @@ namespace QwsCsComDriver
 
                 Console.WriteLine("Getting cursor position...");
                 sc = qws.Cursor.Get(out sp);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error getting cursor position.", sc);
                 }
@@ -210,7 +210,7 @@ namespace QwsCsComDriver
                 sp.Column = oldCol;
                 Console.WriteLine("Reset cursor position to {0}/{1}...", sp.Row, sp.Column);
                 sc = qws.Cursor.Set(sp);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error setting cursor position.", sc);
                 }
@@ -228,7 +228,7 @@ namespace QwsCsComDriver
                 // Updates sp in place to the position of the field that holds the queried
                 // position.
                 sc = qws.Field.GetPosition(ref sp);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error getting field position.", sc);
                 }
@@ -241,7 +241,7 @@ namespace QwsCsComDriver
 
                 // This is the length of the field at sp, not counting its attribute byte.
                 sc = qws.Field.GetLength(sp, ref length);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error getting field length.",sc);
                 }
@@ -287,7 +287,7 @@ namespace QwsCsComDriver
                 // Searches forward from position 1 for the next unprotected field, and overwrites
                 // sp with where it is found.
                 sc = qws.Field.GetNextPosition(ref sp, FieldType.Unprotected);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error getting next unprotected field.",sc);
                 }
@@ -296,7 +296,7 @@ namespace QwsCsComDriver
 
                 Console.WriteLine();
                 Console.WriteLine("Getting all fields...");
-                ushort row, col;
+                int row, col;
 
                 // Reports the session's rows and columns. Their product gives screenSize, which
                 // bounds the length walk below. For example, 24 × 80 = 1920.
@@ -320,8 +320,8 @@ namespace QwsCsComDriver
                 while (position > lastPosition)
                 {
                     sp = qws.PositionToCursor(sessionID, position);
-                    sc = qws.Field.GetNextPosition(ref sp, FieldType.Psuedo);
-                    if (sc != StatusCode.OK)
+                    sc = qws.Field.GetNextPosition(ref sp, FieldType.DontCare);
+                    if (sc != StatusCode.Ok)
                     {
                         return ReportError("Error getting field position.",sc);
                     }
@@ -344,8 +344,8 @@ namespace QwsCsComDriver
                 while (position < screenSize)
                 {
                     sp = qws.PositionToCursor(sessionID, position);
-                    sc = qws.Field.GetNextLength(sp, ref length, FieldType.Psuedo);
-                    if (sc != StatusCode.OK)
+                    sc = qws.Field.GetNextLength(sp, ref length, FieldType.DontCare);
+                    if (sc != StatusCode.Ok)
                     {
                         return ReportError("Error getting field length.",sc);
                     }
@@ -366,18 +366,18 @@ namespace QwsCsComDriver
 
                 // Reads the text of the first field of any type, sized to the exact length
                 // reported for it.
-                sc = qws.Field.GetNextPosition(ref sp, FieldType.All);
-                if (sc != StatusCode.OK)
+                sc = qws.Field.GetNextPosition(ref sp, FieldType.DontCare);
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error getting field position.",sc);
                 }
                 sc = qws.Field.GetLength(sp, ref length);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error getting field length.",sc);
                 }
                 sc = qws.Field.GetText(sp, ref text, length); 
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error getting field text.",sc);
                 }
@@ -390,12 +390,12 @@ namespace QwsCsComDriver
                 sp.Row = 1;
                 sp.Column = 1;
                 sc = qws.Field.GetNextPosition(ref sp, FieldType.Unprotected);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error getting field position.",sc);
                 }
                 sc = qws.Field.GetLength(sp, ref length);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error getting field length.",sc);
                 }
@@ -404,7 +404,7 @@ namespace QwsCsComDriver
                 text = new string('9', length);
             
                 sc = qws.Field.SetText(sp, text);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error setting field text.",sc);
                 }
@@ -421,12 +421,12 @@ namespace QwsCsComDriver
                 sp.Column = 1;
                 text = "Jane Sample";
                 sc = qws.Field.Search(ref sp, text);
-                System.Diagnostics.Debug.Assert(sc == StatusCode.NotFound, "Search text was expected to be found.");
+                System.Diagnostics.Debug.Assert(sc == StatusCode.NoSuchField, "Search text was expected to be found.");
 
                 sp.Row = 10;
                 sp.Column = 1;
                 sc = qws.Field.Search(ref sp, text);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error searching field.",sc);
                 }
@@ -447,8 +447,8 @@ namespace QwsCsComDriver
                 while (position > lastPosition)
                 {
                     sp = qws.PositionToCursor(sessionID, position);
-                    sc = qws.Field.GetNextPosition(ref sp, FieldType.Psuedo);
-                    if (sc != StatusCode.OK)
+                    sc = qws.Field.GetNextPosition(ref sp, FieldType.DontCare);
+                    if (sc != StatusCode.Ok)
                     {
                         return ReportError("Error getting field position.",sc);
                     }
@@ -459,7 +459,7 @@ namespace QwsCsComDriver
                         // leaves in it.
                         attribute = 0xcd;
                         sc = qws.Field.Attribute(sp, ref attribute);
-                        if (sc != StatusCode.OK)
+                        if (sc != StatusCode.Ok)
                         {
                             return ReportError("Error getting field attribute.",sc);
                         }
@@ -476,7 +476,7 @@ namespace QwsCsComDriver
                 string screen = string.Empty;
 
                 sc = qws.Screen.GetScreen(ref screen);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error getting screen contents.",sc);
                 }
@@ -490,7 +490,7 @@ namespace QwsCsComDriver
                 // Returns the screen as raw bytes, attribute bytes included. Because of that, it
                 // is dumped as hex rather than as text.
                 sc = qws.Screen.GetScreenWithAttribs(out screenBytes);
-                if( sc != StatusCode.OK )
+                if( sc != StatusCode.Ok )
                 {
                     return ReportError("Error getting screen with attributes.",sc);
                 }
@@ -516,7 +516,7 @@ namespace QwsCsComDriver
                 
                 // Reads 9 characters of screen text starting at row 3, column 35.
                 sc = qws.Screen.GetString(sp.Row, sp.Column, ref retText, 9);
-                if (sc!=StatusCode.OK)
+                if (sc!=StatusCode.Ok)
                 {
                     return ReportError("Error in GetString.",sc);
                 }
@@ -527,7 +527,7 @@ namespace QwsCsComDriver
                 sp.Row = 1;
                 sp.Column = 1;
                 sc = qws.Field.GetNextPosition(ref sp, FieldType.Unprotected);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error GetNextPosition.",sc);
                 }
@@ -536,14 +536,14 @@ namespace QwsCsComDriver
                 // of '8's is sized to match it.
                 sp.Column++;
                 sc = qws.Field.GetLength(sp, ref length);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error GetLength.",sc);
                 }
                 text = new string('8', length);
 
                 sc = qws.Screen.SetString(sp.Row, sp.Column, text);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error SetString.",sc);
                 }
@@ -555,12 +555,12 @@ namespace QwsCsComDriver
                 sp.Row = 1;
                 sp.Column = 1;
                 string searchString = "Query";
-                ushort srow = 1;
-                ushort scol = 1;
+                int srow = 1;
+                int scol = 1;
                 // srow and scol give the starting point and are overwritten with the match
                 // position. For that reason they are reset to 1/1 before the second search.
                 sc = qws.Screen.Search(ref srow, ref scol, searchString);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error searching screen.",sc);
                 }
@@ -576,7 +576,7 @@ namespace QwsCsComDriver
 
                 Console.WriteLine("Testing GetScreenSize method...");
                 sc = qws.Screen.GetScreenSize(ref row, ref col);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error retrieving screen size.",sc);
                 }
@@ -591,7 +591,7 @@ namespace QwsCsComDriver
                 WindowCoordinates coords = qws.Window.Coordinates;
                 
                 sc = qws.Window.GetCoordinates(sessionID, ref coords);
-                if( sc != StatusCode.OK)
+                if( sc != StatusCode.Ok)
                 {
                     return ReportError("Error retrieving window coordinates.",sc);
                 }
@@ -608,7 +608,7 @@ namespace QwsCsComDriver
                 newCoords.Cy = 550;
                 
                 sc = qws.Window.SetCoordinates(sessionID, newCoords);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error setting window coordinates.",sc);
                 }
@@ -617,7 +617,7 @@ namespace QwsCsComDriver
 
                 // Restores the position and size read before the test.
                 sc = qws.Window.SetCoordinates(sessionID, coords);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error setting window coordinates.",sc);
                 }
@@ -626,7 +626,7 @@ namespace QwsCsComDriver
                 Console.WriteLine("Testing SetName method...");
                 
                 sc = qws.Window.SetName(sessionID, "Window Title Test");
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error setting window title.",sc);
                 }
@@ -637,7 +637,7 @@ namespace QwsCsComDriver
                 // is the target for the resizing loop.
                 WindowStatus status =  qws.Window.Status;
                 sc = qws.Window.GetStatus(sessionID, ref status);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error getting window status.",sc);
                 }
@@ -653,13 +653,13 @@ namespace QwsCsComDriver
                 wsStatus.Coordinates.Y = 100;
                 wsStatus.Coordinates.Cx = 400;
                 wsStatus.Coordinates.Cy = 400;
-                wsStatus.Order = ZOrder.Top;
+                wsStatus.Order = ZOrder.Front;
                 wsStatus.Status = WinStat.Restore;
 
                 // Moves the window to 50/100 at 400 by 400, puts it on top of the Z order and
                 // restores it, then pauses a second so the change can be seen.
                 sc = qws.Window.SetStatus(sessionID, wsStatus);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error setting window status.",sc);
                 }
@@ -690,7 +690,7 @@ namespace QwsCsComDriver
                 Console.WriteLine("Disconnecting from session {0}...",sessionID);
 
                 sc = qws.Session.Disconnect();
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error disconnecting.",sc);
                 }
@@ -714,7 +714,7 @@ namespace QwsCsComDriver
                 // sessionID is passed by ref, so the ID used by Close further down is the value
                 // left here by Start.
                 sc = qws.Application.Start(filespec, host, ref sessionID, port, type, options);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error starting application by ID ({0})...",sc);
                 }
@@ -731,7 +731,7 @@ namespace QwsCsComDriver
                 // is 'H' for a host session, and characters 10 and 11 hold the screen size with
                 // the low byte first.
                 sc = qws.Application.GetSessions(ref sessionInfo, out numberOfSessions);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error retrieving session information.",sc);
                 }
@@ -779,13 +779,13 @@ namespace QwsCsComDriver
                 // Closes the emulator started by name at the beginning. The one started by Start
                 // is closed next, using its ID, so both instances are shut down.
                 sc = qws.Application.Close(sessionName);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error closing application by session name.", sc);
                 }
                 Console.WriteLine("Closing application by ID ({0})...", sessionID);
                 sc = qws.Application.Close(sessionID);
-                if (sc != StatusCode.OK)
+                if (sc != StatusCode.Ok)
                 {
                     return ReportError("Error closing application by ID.", sc);
                 }

@@ -5,18 +5,18 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Runtime.InteropServices;
-using TorroTo.Emulation.Hllapi;
+using TorroTo.Emulation;
 using TorroTo.Emulation.Scripting;
 
 #endregion
 
-namespace TorroTo.Emulation.Hllapi
+namespace SHllapi
 {
 	/// <summary>
 	/// Wraps the shared WinHllapi calls in typed methods. Each method returns the emulator's
 	/// StatusCode rather than throwing, except for argument checks.
 	/// </summary>
-	internal class Hllapi
+	internal static class Hllapi
 	{
 		#region Member Fields
 
@@ -46,17 +46,17 @@ namespace TorroTo.Emulation.Hllapi
 
 		#region Connectivity
 
-		internal StatusCode Connect(byte _id)
+		internal static StatusCode Connect(byte _id)
 		{
 			return winHllapi.Connect(_id);
 		}
 
-		internal StatusCode Disconnect()
+		internal static StatusCode Disconnect()
 		{
 			return winHllapi.Disconnect();
 		}
 
-		internal StatusCode SendKeys(string _keys)
+		internal static StatusCode SendKeys(string _keys)
 		{
 			// Keys are sent as UTF-8 bytes, so the length passed is the byte count. Any non-ASCII
 			// character counts as more than one.
@@ -74,7 +74,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// <param name="_session">The emulation session to wait on.</param>
 		/// <param name="_seconds">The number of seconds to wait.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode WaitForUpdate(object _session, int _seconds)
+		internal static StatusCode WaitForUpdate(object _session, int _seconds)
 		{
 			if (_seconds <= 0)
 			{
@@ -129,7 +129,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// Waits for the host to unlock the keyboard.
 		/// </summary>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode WaitForKeyboardUnlocked()
+		internal static StatusCode WaitForKeyboardUnlocked()
 		{
 			// TWAIT makes Wait block until the keyboard unlocks. On failure the options were never
 			// changed, so nothing is restored.
@@ -149,7 +149,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// Tests to determine if the host has unlocked the keyboard.
 		/// </summary>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode TestForKeyboardUnlocked()
+		internal static StatusCode TestForKeyboardUnlocked()
 		{
 			// NWAIT makes Wait return at once with the current keyboard state, so this call polls
 			// rather than blocks.
@@ -175,7 +175,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// <param name="_id">The session identity.</param>
 		/// <param name="_status">The new window status.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode SetStatus(byte _id, WindowStatus _status)
+		internal static StatusCode SetStatus(byte _id, WindowStatus _status)
 		{
 			byte id = _id;
 			StatusCode result = winHllapi.ConnectWindowServices(id);
@@ -215,7 +215,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// <param name="_id">The session identity.</param>
 		/// <param name="_status">The current window status.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode GetStatus(byte _id, ref WindowStatus _status)
+		internal static StatusCode GetStatus(byte _id, ref WindowStatus _status)
 		{
 			byte id = _id;
 			StatusCode result = winHllapi.ConnectWindowServices(id);
@@ -251,7 +251,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// <param name="_id">The session identity.</param>
 		/// <param name="_title">The title of the window.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode SetWindowTitle(byte _id, string _title)
+		internal static StatusCode SetWindowTitle(byte _id, string _title)
 		{
 			byte id = _id;
 			StatusCode result = winHllapi.ConnectWindowServices(id);
@@ -281,7 +281,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// <param name="_id">The session identity.</param>
 		/// <param name="_wc">The window coordinates.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode GetCoordinates(byte _id, ref WindowCoordinates _wc)
+		internal static StatusCode GetCoordinates(byte _id, ref WindowCoordinates _wc)
 		{
 			StatusCode result = winHllapi.ConnectWindowServices(_id);
 			if (result != StatusCode.Ok)
@@ -317,7 +317,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// <param name="_id">The session identity.</param>
 		/// <param name="_wc">The window coordinates.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode SetCoordinates(byte _id, WindowCoordinates _wc)
+		internal static StatusCode SetCoordinates(byte _id, WindowCoordinates _wc)
 		{
 			StatusCode result = winHllapi.ConnectWindowServices(_id);
 			if (result != StatusCode.Ok)
@@ -358,7 +358,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// </summary>
 		/// <param name="_screen">The contents of the presentation space.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode Get(ref string _screen)
+		internal static StatusCode Get(ref string _screen)
 		{
 			byte[] buffer = (byte[])Array.CreateInstance(typeof(byte), MaxScreen);
 			StatusCode result = winHllapi.CopyPS(ref buffer);
@@ -390,7 +390,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// </summary>
 		/// <param name="_screen">The contents of the presentation space.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode GetWithAttribs(out byte[] _screen)
+		internal static StatusCode GetWithAttribs(out byte[] _screen)
 		{
 			_screen = new byte[0];
 			byte[] sessionParm = System.Text.Encoding.ASCII.GetBytes("EAB");
@@ -436,7 +436,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// <param name="_screen">The contents of the presentation space.</param>
 		/// <param name="_cb">The number of characters to copy out.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode GetString(ScreenPosition _cursor, ref string _screen, int _cb)
+		internal static StatusCode GetString(ScreenPosition _cursor, ref string _screen, int _cb)
 		{
 			ushort pos;
 			// Screen positions are turned into linear offsets for the current session. If that
@@ -461,7 +461,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// <param name="_cursor">The starting position to write at.</param>
 		/// <param name="_text">The text to write.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode SetString(ScreenPosition _cursor, string _text)
+		internal static StatusCode SetString(ScreenPosition _cursor, string _text)
 		{
 			ushort pos;
 			if (!Utility.CursorToPosition(_cursor, winHllapi.Session, out pos))
@@ -473,7 +473,7 @@ namespace TorroTo.Emulation.Hllapi
 			return winHllapi.CopyStringToPS(guts, cb, pos);
 		}
 
-		internal StatusCode GetStringWithAttribs(ScreenPosition _cursor, ref string _screen, int _cb)
+		internal static StatusCode GetStringWithAttribs(ScreenPosition _cursor, ref string _screen, int _cb)
 		{
 			ushort pos;
 			if (!Utility.CursorToPosition(_cursor, winHllapi.Session, out pos))
@@ -506,7 +506,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// <param name="_cursor">Location of the field found.</param>
 		/// <param name="_searchText">String to look for.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode Search(ref ScreenPosition _cursor, string _searchText)
+		internal static StatusCode Search(ref ScreenPosition _cursor, string _searchText)
 		{
 			ushort pos;
 			if (!Utility.CursorToPosition(_cursor, winHllapi.Session, out pos))
@@ -533,7 +533,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// <param name="_rows">The number of rows.</param>
 		/// <param name="_columns">The number of columns.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode GetSize(ref int _rows, ref int _columns)
+		internal static StatusCode GetSize(ref int _rows, ref int _columns)
 		{
 			// A session must be connected before its size can be read.
 			if (!Utility.IsValidSession(Convert.ToChar(winHllapi.Session)))
@@ -552,7 +552,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// </summary>
 		/// <param name="_cursor">The position to move to.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode Set(ScreenPosition _cursor)
+		internal static StatusCode Set(ScreenPosition _cursor)
 		{
 			ushort pos;
 			if (!Utility.CursorToPosition(_cursor, winHllapi.Session, out pos))
@@ -567,7 +567,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// </summary>
 		/// <param name="_cursor">The current cursor position.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode Get(out ScreenPosition _cursor)
+		internal static StatusCode Get(out ScreenPosition _cursor)
 		{
 			// The cursor is preset to 0,0 so the out value is defined even when the query fails.
 			_cursor = new ScreenPosition(0, 0);
@@ -585,7 +585,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// </summary>
 		/// <param name="_params">The command line string to send.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode Send(string _params)
+		internal static StatusCode Send(string _params)
 		{
 			byte[] command = Utility.StringToByteArray(_params);
 			return winHllapi.SendFile(command, (ushort)command.Length);
@@ -596,7 +596,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// </summary>
 		/// <param name="_params">The command line string to receive.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode Receive(string _params)
+		internal static StatusCode Receive(string _params)
 		{
 			byte[] command = Utility.StringToByteArray(_params);
 			return winHllapi.ReceiveFile(command, (ushort)command.Length);
@@ -612,7 +612,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// <param name="_cursor">Cursor position of the field.</param>
 		/// <param name="_length">Length of the field.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode GetLength(ScreenPosition _cursor, ref int _length)
+		internal static StatusCode GetLength(ScreenPosition _cursor, ref int _length)
 		{
 			ushort pos;
 			if (!Utility.CursorToPosition(_cursor, winHllapi.Session, out pos))
@@ -639,7 +639,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// <param name="_length">Length of the field.</param>
 		/// <param name="_type">Whether field is protected or unprotected.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode GetNextLength(ScreenPosition _cursor, ref int _length, FieldType _type)
+		internal static StatusCode GetNextLength(ScreenPosition _cursor, ref int _length, FieldType _type)
 		{
 			ushort pos;
 			if (!Utility.CursorToPosition(_cursor, winHllapi.Session, out pos))
@@ -687,7 +687,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// <param name="_length">Length of the field.</param>
 		/// <param name="_type">Whether field is protected or unprotected.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode GetPreviousLength(ScreenPosition _cursor, ref int _length, FieldType _type)
+		internal static StatusCode GetPreviousLength(ScreenPosition _cursor, ref int _length, FieldType _type)
 		{
 			ushort pos;
 			if (!Utility.CursorToPosition(_cursor, winHllapi.Session, out pos))
@@ -732,7 +732,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// </summary>
 		/// <param name="_cursor">Position of the field.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode GetPosition(ref ScreenPosition _cursor)
+		internal static StatusCode GetPosition(ref ScreenPosition _cursor)
 		{
 			ushort pos;
 			if (!Utility.CursorToPosition(_cursor, winHllapi.Session, out pos))
@@ -756,7 +756,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// <param name="_cursor">Position of the field.</param>
 		/// <param name="_type">Field type protected or unprotected.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode GetNextPosition(ref ScreenPosition _cursor, FieldType _type)
+		internal static StatusCode GetNextPosition(ref ScreenPosition _cursor, FieldType _type)
 		{
 			ushort pos;
 			if (!Utility.CursorToPosition(_cursor, winHllapi.Session, out pos))
@@ -800,7 +800,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// <param name="_cursor">Position of the field.</param>
 		/// <param name="_type">Field type protected or unprotected.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode GetPreviousPosition(ref ScreenPosition _cursor, FieldType _type)
+		internal static StatusCode GetPreviousPosition(ref ScreenPosition _cursor, FieldType _type)
 		{
 			ushort pos;
 			if (!Utility.CursorToPosition(_cursor, winHllapi.Session, out pos))
@@ -845,7 +845,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// <param name="_fieldText">The text of the field.</param>
 		/// <param name="_toCopy">The number of characters to copy out.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode GetText(ScreenPosition _cursor, ref string _fieldText, int _toCopy)
+		internal static StatusCode GetText(ScreenPosition _cursor, ref string _fieldText, int _toCopy)
 		{
 			ushort pos;
 			if (!Utility.CursorToPosition(_cursor, winHllapi.Session, out pos))
@@ -869,7 +869,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// <param name="_cursor">The current cursor position.</param>
 		/// <param name="_fieldText">The text to insert in the field.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode SetText(ScreenPosition _cursor, string _fieldText)
+		internal static StatusCode SetText(ScreenPosition _cursor, string _fieldText)
 		{
 			ushort pos;
 			if (!Utility.CursorToPosition(_cursor, winHllapi.Session, out pos))
@@ -886,7 +886,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// <param name="_cursor">The starting position to search from.</param>
 		/// <param name="_searchText">The text to look for in the display.</param>
 		/// <returns></returns>
-		internal StatusCode SearchField(ref ScreenPosition _cursor, string _searchText)
+		internal static StatusCode SearchField(ref ScreenPosition _cursor, string _searchText)
 		{
 			ushort pos;
 			if (!Utility.CursorToPosition(_cursor, winHllapi.Session, out pos))
@@ -910,7 +910,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// <param name="_cursor">The cursor position.</param>
 		/// <param name="_attribute">The attribute of the field.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode Attribute(ScreenPosition _cursor, ref byte _attribute)
+		internal static StatusCode Attribute(ScreenPosition _cursor, ref byte _attribute)
 		{
 			ushort pos;
 			if (!Utility.CursorToPosition(_cursor, winHllapi.Session, out pos))
@@ -935,7 +935,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// <param name="_qwsPath">Full path the emulation executable.</param>
 		/// <param name="_sessionName">The name to associate the session with.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode StartSession(string _qwsPath, string _sessionName)
+		internal static StatusCode StartSession(string _qwsPath, string _sessionName)
 		{
 			string shortcut = "-z" + _sessionName;
 			Process p = new Process();
@@ -970,7 +970,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// <param name="_termType">The emulation type.</param>
 		/// <param name="_luName">The terminal name.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode Start(string _qwsPath, string _hostname, ref char _id, int _port, string _termType, string _luName)
+		internal static StatusCode Start(string _qwsPath, string _hostname, ref char _id, int _port, string _termType, string _luName)
 		{
 			if (string.IsNullOrEmpty(_qwsPath))
 			{
@@ -1033,7 +1033,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// </summary>
 		/// <param name="_si">The emulator settings to write out.</param>
 		/// <returns>True if successful, false otherwise.</returns>
-		internal bool WriteScriptFile(ScriptInfo _si)
+		internal static bool WriteScriptFile(ScriptInfo _si)
 		{
 			try
 			{
@@ -1069,7 +1069,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// </summary>
 		/// <param name="_id">The session identifier.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode Close(string _id)
+		internal static StatusCode Close(string _id)
 		{
 			IntPtr windowHandle;
 			// Only sessions started through this class can be closed. An unknown or already closed
@@ -1094,7 +1094,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// <param name="_sessions">User buffer that holds information about the active sessions.</param>
 		/// <param name="_numSessions">Actual buffer size required, or number of 12-byte entries returned.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode GetSessions(ref string _sessions, out int _numSessions)
+		internal static StatusCode GetSessions(ref string _sessions, out int _numSessions)
 		{
 			_numSessions = 0;
 			// Room for 26 entries of 12 bytes each.
@@ -1124,7 +1124,7 @@ namespace TorroTo.Emulation.Hllapi
 		/// <param name="_cb">The options may not contain the same number of bytes the method expects.  The expected number of bytes is
 		/// returned in this parameter.</param>
 		/// <returns>An error code if the operation completes unsuccessfully.</returns>
-		internal StatusCode SetSessionOptions(string _options, ref int _cb)
+		internal static StatusCode SetSessionOptions(string _options, ref int _cb)
 		{
 			byte[] parms = Utility.StringToByteArray(_options);
 			// The caller's count is sent and then replaced with the value the emulator hands back,
