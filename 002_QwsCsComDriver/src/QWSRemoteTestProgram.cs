@@ -72,7 +72,7 @@ namespace QwsCsComDriver
                 //
                 Console.WriteLine("Testing StartSession method...");
                 string sessionName = "JGS Server";
-                string filespec = "c:\\program files\\qws3270 plus\\qws3270p.exe";
+                string filespec = args.Length > 0 ? args[0] : "c:\\program files\\qws3270 plus\\qws3270p.exe";
 
                 // This starts the emulator executable named by filespec under sessionName. The
                 // same name is used near the end to close this instance again.
