@@ -327,10 +327,10 @@ namespace SHllapi
 			byte[] buffer = new byte[16];
 			buffer[0] = _id;
 			buffer[1] = AlmetraWindowStatusSet;
-			// The status word is forced to 0x0001 instead of a caller value. This is the flag that
-			// lets the coordinates below take effect.
-			buffer[2] = Utility.LowByte(1); // Need to set the activation order flag to 0x0001 for this function to work properly.
-			buffer[3] = Utility.HighByte(1); // Need to set the activation order flag to 0x0001 for this function to work properly.
+			// The status word is forced to Size | Move (0x0003) instead of a caller value. These are
+			// the flags that let the size and the position below take effect.
+			buffer[2] = Utility.LowByte(3); // Size | Move, so both the size and the position are set.
+			buffer[3] = Utility.HighByte(3);
 			buffer[5] = Utility.HighByte(_wc.X);
 			buffer[4] = Utility.LowByte(_wc.X);
 			buffer[7] = Utility.HighByte(_wc.Y);
