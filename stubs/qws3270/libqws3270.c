@@ -436,7 +436,7 @@ void WinHLLAPI(WORD *func, unsigned char *d, WORD *len, WORD *pos)
     case 34: {
         char field[QWS_MAXPS];
         a = field_of(s, p);
-        int flen = a ? field_len(s, a) : 0, at = a ? wrap(s, p - a - 1) - 1 : 0;
+        int flen = a ? field_len(s, a) : 0, at = a ? wrap(s, p - a) - 1 : 0;
         for (k = 0; k < flen; k++)
             field[k] = s->text[wrap(s, a + 1 + k)];
         if (!a)
