@@ -1,15 +1,90 @@
 using System;
 using System.IO;
+using System.Linq;
 using TorroTo.Emulation;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace TorroTo.Emulation.Tests
 {
-    public class ApplicationTests
+    public class ApplicationTests : IDisposable
     {
+        private readonly Emulator emulator = new Emulator('A', "form.screen");
         private readonly QWS3270 qws = new QWS3270();
+
+        public void Dispose()
+        { emulator.Dispose(); }
+
+        [Fact]
+        public void SessionsAreListedInAllThreeForms()
+        {
+            using (new Emulator('B', "plain.screen"))
+            {
+                string sessions = null;
+                int count;
+                Assert.Equal(StatusCode.Ok, qws.Application.GetSessions(ref sessions, out count));
+                Assert.Equal(2, count);
+                Assert.Equal("ATESTA   H", sessions.Substring(0, 10));
+                Assert.Equal(2560, sessions[22] + (sessions[23] << 8));
+                string[] expected = { "A 1920", "B 2560" };
+                Assert.Equal(expected, qws.Application.GetSessions().Select(s => s.ID + " " + s.ScreenSize));
+                ISessionInfoCollection collection = qws.Application.SessionsInfoCollection;
+                Assert.Equal(2, collection.Count);
+                Assert.Equal(expected, collection.Cast<ISessionInfo>().Select(s => s.ID + " " + s.ScreenSize));
+            }
+        }
+
+        [Fact]
+        public void FileTransferSendsAndReceivesAFile()
+        {
+            string file = Path.GetTempFileName(), host = file + ".host";
+            Environment.SetEnvironmentVariable("QWS3270_HOST_DIR", host);
+            try
+            {
+                File.WriteAllText(file, "payload");
+                Assert.Equal(StatusCode.FileTransferComplete, qws.FileTransfer.Send(file + " A:TESTDATA"));
+                File.Delete(file);
+                Assert.Equal(StatusCode.FileTransferComplete, qws.FileTransfer.Receive(file + " A:TESTDATA (ASCII"));
+                Assert.Equal("payload", File.ReadAllText(file));
+                Assert.Equal(StatusCode.FileNotFound, qws.FileTransfer.Send(file + ".missing A:TESTDATA"));
+            }
+            finally
+            {
+                File.Delete(file);
+                Directory.Delete(host, true);
+            }
+        }
+
+        [Fact]
+        public void SessionOptionsStayInForceAfterTheLibrarysOwnSettings()
+        {
+            int length = 8;
+            Assert.Equal(StatusCode.ParameterError, qws.Application.SetSessionOptions("NOSUCHKW", ref length));
+            Assert.Equal(StatusCode.Ok, qws.Application.SetSessionOptions("SRCHFROM", ref length));
+            try
+            {
+                Assert.Equal(StatusCode.Ok, qws.Session.WaitForKeyboardUnlocked());
+                int row = 10, column = 13;
+                Assert.Equal(StatusCode.NoSuchField, qws.Screen.Search(ref row, ref column, "Jane"));
+                column = 12;
+                Assert.Equal(StatusCode.Ok, qws.Screen.Search(ref row, ref column, "Jane"));
+            }
+            finally
+            {
+                length = 7;
+                qws.Application.SetSessionOptions("SRCHALL", ref length);
+            }
+        }
+
+        [Fact]
+        public void StartSwapsAnIdInUseForTheHighestFreeLetter()
+        {
+            char id = 'A';
+            Assert.Equal(StatusCode.UnknownError, qws.Application.Start("/bin/true", "host", ref id));
+            Assert.Equal('Z', id);
+            string sessionId = "a";
+            Assert.Equal(StatusCode.UnknownError, qws.Application.Start("/bin/true", "host", ref sessionId));
+            Assert.Equal("Z", sessionId);
+        }
 
         [Fact]
         public void StartRejectsMissingArgumentsBeforeLaunching()
