@@ -95,6 +95,18 @@ static int load_screen(qws_session *s, const char *path)
     return 1;
 }
 
+/* Creates (or opens) a block of the given size, mapped for writing; NULL on failure. */
+static void *create_block(const char *name, size_t size, int flags)
+{
+    int fd = shm_open(name, O_RDWR | O_CREAT | flags, 0666);
+    void *p = MAP_FAILED;
+    if (fd >= 0 && ftruncate(fd, size) == 0)
+        p = mmap(NULL, size, PROT_READ | PROT_WRITE, MAP_SHARED, fd, 0);
+    if (fd >= 0)
+        close(fd);
+    return p == MAP_FAILED ? NULL : p;
+}
+
 int main(int argc, char **argv)
 {
     static qws_session screen;
@@ -116,13 +128,8 @@ int main(int argc, char **argv)
         return fail("unreadable screen file ", path);
 
     int lock = qws_lock();
-    int fd = shm_open(QWS_INDEX, O_RDWR | O_CREAT, 0666);
-    qws_index *ix = NULL;
-    if (fd >= 0 && ftruncate(fd, sizeof(qws_index)) == 0)
-        ix = mmap(NULL, sizeof(qws_index), PROT_READ | PROT_WRITE, MAP_SHARED, fd, 0);
-    if (fd >= 0)
-        close(fd);
-    if (!ix || ix == MAP_FAILED) {
+    qws_index *ix = create_block(QWS_INDEX, sizeof(qws_index), 0);
+    if (!ix) {
         qws_unlock(lock);
         return fail("cannot create ", QWS_INDEX);
     }
@@ -146,13 +153,8 @@ int main(int argc, char **argv)
     }
     int i = letter - 'A';
     qws_shm_name(shm, letter);
-    fd = shm_open(shm, O_RDWR | O_CREAT | O_TRUNC, 0666);
-    qws_session *s = NULL;
-    if (fd >= 0 && ftruncate(fd, sizeof(qws_session)) == 0)
-        s = mmap(NULL, sizeof(qws_session), PROT_READ | PROT_WRITE, MAP_SHARED, fd, 0);
-    if (fd >= 0)
-        close(fd);
-    if (!s || s == MAP_FAILED) {
+    qws_session *s = create_block(shm, sizeof(qws_session), O_TRUNC);
+    if (!s) {
         qws_unlock(lock);
         return fail("cannot create ", shm);
     }
