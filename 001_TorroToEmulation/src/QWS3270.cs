@@ -75,31 +75,13 @@ namespace TorroTo.Emulation
         { return Hllapi.Set(new ScreenPosition(row, column)); }
 
         public StatusCode FieldPosition(ref int row, ref int column)
-        {
-            ScreenPosition position = new ScreenPosition(row, column);
-            StatusCode result = Hllapi.GetPosition(ref position);
-            row = position.Row;
-            column = position.Column;
-            return result;
-        }
+        { return AtPosition(ref row, ref column, Hllapi.GetPosition); }
 
         public StatusCode NextFieldPosition(ref int row, ref int column, FieldType fieldType)
-        {
-            ScreenPosition position = new ScreenPosition(row, column);
-            StatusCode result = Hllapi.GetNextPosition(ref position, fieldType);
-            row = position.Row;
-            column = position.Column;
-            return result;
-        }
+        { return AtPosition(ref row, ref column, (ref ScreenPosition position) => Hllapi.GetNextPosition(ref position, fieldType)); }
 
         public StatusCode PreviousFieldPosition(ref int row, ref int column, FieldType fieldType)
-        {
-            ScreenPosition position = new ScreenPosition(row, column);
-            StatusCode result = Hllapi.GetPreviousPosition(ref position, fieldType);
-            row = position.Row;
-            column = position.Column;
-            return result;
-        }
+        { return AtPosition(ref row, ref column, (ref ScreenPosition position) => Hllapi.GetPreviousPosition(ref position, fieldType)); }
 
         public StatusCode FieldLength(int row, int column, ref int length)
         { return Hllapi.GetLength(new ScreenPosition(row, column), ref length); }
@@ -117,13 +99,7 @@ namespace TorroTo.Emulation
         { return Hllapi.SetText(new ScreenPosition(row, column), fieldText); }
 
         public StatusCode FieldSearch(ref int row, ref int column, string searchText)
-        {
-            ScreenPosition position = new ScreenPosition(row, column);
-            StatusCode result = Hllapi.SearchField(ref position, searchText);
-            row = position.Row;
-            column = position.Column;
-            return result;
-        }
+        { return AtPosition(ref row, ref column, (ref ScreenPosition position) => Hllapi.SearchField(ref position, searchText)); }
 
         public StatusCode FieldAttribute(int row, int column, ref byte attribute)
         { return Hllapi.Attribute(new ScreenPosition(row, column), ref attribute); }
@@ -168,6 +144,20 @@ namespace TorroTo.Emulation
                 { return result; }
                 Thread.Sleep(100);
             }
+        }
+
+        private delegate StatusCode PositionCall(ref ScreenPosition position);
+
+        /// <summary>
+        /// Hands row and column to a call that takes and gives back a ScreenPosition.
+        /// </summary>
+        private static StatusCode AtPosition(ref int row, ref int column, PositionCall call)
+        {
+            ScreenPosition position = new ScreenPosition(row, column);
+            StatusCode result = call(ref position);
+            row = position.Row;
+            column = position.Column;
+            return result;
         }
 
         private static char SessionLetter(object sessionID)
