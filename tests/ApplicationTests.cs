@@ -6,14 +6,8 @@ using Xunit;
 
 namespace TorroTo.Emulation.Tests
 {
-    public class ApplicationTests : IDisposable
+    public class ApplicationTests : FormSessionTests
     {
-        private readonly Emulator emulator = new Emulator('A', "form.screen");
-        private readonly QWS3270 qws = new QWS3270();
-
-        public void Dispose()
-        { emulator.Dispose(); }
-
         [Fact]
         public void SessionsAreListedInAllThreeForms()
         {

@@ -42,4 +42,16 @@ namespace TorroTo.Emulation.Tests
             process.WaitForExit();
         }
     }
+
+    /// <summary>
+    /// Tests on a session A of form.screen, through a QWS3270 object as the driver uses it.
+    /// </summary>
+    public abstract class FormSessionTests : IDisposable
+    {
+        private readonly Emulator emulator = new Emulator('A', "form.screen");
+        protected readonly QWS3270 qws = new QWS3270();
+
+        public void Dispose()
+        { emulator.Dispose(); }
+    }
 }

@@ -9,14 +9,8 @@ namespace TorroTo.Emulation.Tests
     /// at 3/8 (10 long) and a protected field at 3/19 (142 long); row 5 an unprotected field at
     /// 5/8 (5 long); row 10 "Customer: Jane Sample".
     /// </summary>
-    public class FieldTests : IDisposable
+    public class FieldTests : FormSessionTests
     {
-        private readonly Emulator emulator = new Emulator('A', "form.screen");
-        private readonly QWS3270 qws = new QWS3270();
-
-        public void Dispose()
-        { emulator.Dispose(); }
-
         [Fact]
         public void CursorMovesWhereItIsSet()
         {
@@ -86,11 +80,14 @@ namespace TorroTo.Emulation.Tests
             Assert.Equal(StatusCode.Ok, qws.FieldTextGet(5, 8, ref text, 5));
             Assert.Equal("AB   ", text);
 
-            ScreenPosition position = new ScreenPosition(10, 1);
+            ScreenPosition position = new ScreenPosition(1, 1);
+            Assert.Equal(StatusCode.NoSuchField, qws.Field.Search(ref position, "Jane Sample"));
+            position = new ScreenPosition(10, 1);
             Assert.Equal(StatusCode.Ok, qws.Field.Search(ref position, "Jane Sample"));
             Assert.Equal(new ScreenPosition(10, 12), position);
-            int row = 1, column = 1;
-            Assert.Equal(StatusCode.NoSuchField, qws.FieldSearch(ref row, ref column, "Jane Sample"));
+            int row = 10, column = 1;
+            Assert.Equal(StatusCode.Ok, qws.FieldSearch(ref row, ref column, "Jane Sample"));
+            Assert.Equal(new[] { 10, 12 }, new[] { row, column });
 
             byte attribute = 0;
             Assert.Equal(StatusCode.Ok, qws.Field.Attribute(new ScreenPosition(3, 8), ref attribute));

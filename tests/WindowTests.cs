@@ -5,14 +5,8 @@ using Xunit;
 
 namespace TorroTo.Emulation.Tests
 {
-    public class WindowTests : IDisposable
+    public class WindowTests : FormSessionTests
     {
-        private readonly Emulator emulator = new Emulator('A', "form.screen");
-        private readonly QWS3270 qws = new QWS3270();
-
-        public void Dispose()
-        { emulator.Dispose(); }
-
         [Fact]
         public void CoordinatesAreSetAndReadBack()
         {
