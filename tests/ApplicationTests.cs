@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using TorroTo.Emulation;
@@ -72,11 +73,15 @@ namespace TorroTo.Emulation.Tests
         [Fact]
         public void StartSwapsAnIdInUseForTheHighestFreeLetter()
         {
+            // A harmless program that is still running when Start waits for it to become idle.
+            string program = Path.Combine(Emulator.Folder, "idle.sh");
+            File.WriteAllText(program, "#!/bin/sh\nexec sleep 1\n");
+            Process.Start("chmod", "+x " + program).WaitForExit();
             char id = 'A';
-            Assert.Equal(StatusCode.UnknownError, qws.Application.Start("/bin/true", "host", ref id));
+            Assert.Equal(StatusCode.UnknownError, qws.Application.Start(program, "host", ref id));
             Assert.Equal('Z', id);
             string sessionId = "a";
-            Assert.Equal(StatusCode.UnknownError, qws.Application.Start("/bin/true", "host", ref sessionId));
+            Assert.Equal(StatusCode.UnknownError, qws.Application.Start(program, "host", ref sessionId));
             Assert.Equal("Z", sessionId);
         }
 
