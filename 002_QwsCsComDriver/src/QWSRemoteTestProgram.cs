@@ -531,10 +531,8 @@ namespace QwsCsComDriver
                 {
                     return ReportError("Error GetNextPosition.",sc);
                 }
-                // The write starts one column to the right of the position GetNextPosition
-                // returned. The length is then measured from that shifted position, and the text
-                // of '8's is sized to match it.
-                sp.Column++;
+                // The write starts at the field's first position, which GetNextPosition returned,
+                // and the text of '8's is sized to the field's length.
                 sc = qws.Field.GetLength(sp, ref length);
                 if (sc != StatusCode.Ok)
                 {

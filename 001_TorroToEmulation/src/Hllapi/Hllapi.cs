@@ -21,7 +21,7 @@ namespace SHllapi
 		#region Member Fields
 
 		/// <summary>
-		/// One instance is shared by every Hllapi object, so session parameters set by one call
+		/// One WinHllapi serves every caller of this static class, so session parameters set by one call
 		/// stay in force for all callers until RestoreOptions runs.
 		/// </summary>
 		private static WinHllapi winHllapi = new WinHllapi();
