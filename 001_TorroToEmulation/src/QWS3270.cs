@@ -146,12 +146,12 @@ namespace TorroTo.Emulation
             }
         }
 
-        private delegate StatusCode PositionCall(ref ScreenPosition position);
+        internal delegate StatusCode PositionCall(ref ScreenPosition position);
 
         /// <summary>
         /// Hands row and column to a call that takes and gives back a ScreenPosition.
         /// </summary>
-        private static StatusCode AtPosition(ref int row, ref int column, PositionCall call)
+        internal static StatusCode AtPosition(ref int row, ref int column, PositionCall call)
         {
             ScreenPosition position = new ScreenPosition(row, column);
             StatusCode result = call(ref position);

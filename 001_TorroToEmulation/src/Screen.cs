@@ -25,13 +25,7 @@ namespace TorroTo.Emulation
         { return Hllapi.SetString(new ScreenPosition(row, column), text); }
 
         public StatusCode Search(ref int row, ref int column, string searchText)
-        {
-            ScreenPosition position = new ScreenPosition(row, column);
-            StatusCode result = Hllapi.Search(ref position, searchText);
-            row = position.Row;
-            column = position.Column;
-            return result;
-        }
+        { return QWS3270.AtPosition(ref row, ref column, (ref ScreenPosition position) => Hllapi.Search(ref position, searchText)); }
 
         public StatusCode GetScreenSize(ref int rows, ref int columns)
         { return Hllapi.GetSize(ref rows, ref columns); }
