@@ -42,15 +42,21 @@ static void close_index(qws_index *ix)
         munmap(ix, sizeof *ix);
 }
 
+/* Whether session i (0 for A) runs: it has a window and its process is alive. */
+static int running(int i)
+{
+    qws_index *ix = i >= 0 && i < 26 ? open_index() : NULL;
+    int alive = ix && ix->WindowHandle[i] && qws_alive(ix->pid[i]);
+    close_index(ix);
+    return alive;
+}
+
 /* The block of a running session, or NULL. */
 static qws_session *open_session(int letter)
 {
     char name[16];
     int i = toupper(letter) - 'A';
-    qws_index *ix = i >= 0 && i < 26 ? open_index() : NULL;
-    int running = ix && ix->WindowHandle[i] && qws_alive(ix->pid[i]);
-    close_index(ix);
-    if (!running)
+    if (!running(i))
         return NULL;
     qws_shm_name(name, 'A' + i);
     return qws_map(name, sizeof(qws_session), 1);
@@ -549,10 +555,7 @@ static int window_of(intptr_t handle, int *child)
     if (d < 0 || d % 0x100 > 1 || i > 25)
         return -1;
     *child = d % 0x100;
-    qws_index *ix = open_index();
-    int running = ix && ix->WindowHandle[i] && qws_alive(ix->pid[i]);
-    close_index(ix);
-    return running ? i : -1;
+    return running(i) ? i : -1;
 }
 
 intptr_t GetForegroundWindow(void)
