@@ -56,7 +56,7 @@ namespace TorroTo.Emulation {
             internal const int DISCONNECT_WINDOW_SERVICES = 102;
             internal const int QUERY_WINDOW_COORDINATES = 103;
             internal const int WINDOW_STATUS            = 104;
-            internal const int CHANGE_PS_WINDOW_NAME    = 105;
+            internal const int CHANGE_PS_WINDOW_NAME    = 106;
         }
 
         /// <summary>

@@ -361,7 +361,7 @@ void WinHLLAPI(WORD *func, unsigned char *d, WORD *len, WORD *pos)
     if ((*func >= 3 && *func <= 8) || *func == 14 || *func == 15 || (*func >= 30 && *func <= 40))
         rc = !s ? 1 : (*func == 6 && !srchfrom) || *func <= 5 || *func == 7 || (p >= 1 && p <= n) ? 0 : 7;
     /* Window services name their session in data[0]. */
-    if (*func == 23 || *func == 101 || *func == 103 || *func == 104 || *func == 105)
+    if (*func == 23 || *func == 101 || *func == 103 || *func == 104 || *func == 106)
         rc = (w = open_session(d[0])) ? 0 : 1;
     if (!rc) switch (*func) {
     case 1:
@@ -490,7 +490,7 @@ void WinHLLAPI(WORD *func, unsigned char *d, WORD *len, WORD *pos)
     case 104:
         rc = window_status(w, toupper(d[0]) - 'A', d);
         break;
-    case 105:
+    case 106:
         if (d[1] == 1)
             snprintf(w->title, sizeof w->title, "%.*s", *len > 2 ? *len - 2 : 0, (const char *)d + 2);
         else

@@ -98,6 +98,7 @@ namespace SHllapi
 			// a single byte id before the notification block can be built.
 			if (!Utility.GetByte(_session, out id))
 			{
+				winHllapi.RestoreOptions();
 				throw new InvalidOleVariantTypeException("Session ID object is not a valid type and can not be converted to a session ID.");
 			}
 			byte[] notification = new byte[] { id, Convert.ToByte('B'), 0, 0, 0, 0, 0 };
@@ -950,13 +951,15 @@ namespace SHllapi
 			if (p.WaitForInputIdle(10000))
 			{
 				p.Refresh();
-				// Add throws if the name is already mapped, for example when the same name is
-				// started twice without Close.
-				mapping.Add(_sessionName, p.MainWindowHandle);
+				// A name still mapped, for example after its emulator was closed outside Close, is
+				// pointed at the new window.
+				mapping[_sessionName] = p.MainWindowHandle;
+				p.Dispose();
 				return StatusCode.Ok;
 			}
 			else
 			{
+				p.Dispose();
 				return StatusCode.UnknownError;
 			}
 		}
@@ -1015,15 +1018,17 @@ namespace SHllapi
 			if (p.WaitForInputIdle(10000))
 			{
 				p.Refresh();
-				mapping.Add(_id.ToString(), p.MainWindowHandle);
+				mapping[_id.ToString()] = p.MainWindowHandle;
 				// The temp file is deleted on both branches. It is left behind only if Start
 				// throws or returns false.
 				File.Delete(tempFile);
+				p.Dispose();
 				return StatusCode.Ok;
 			}
 			else
 			{
 				File.Delete(tempFile);
+				p.Dispose();
 				return StatusCode.UnknownError;
 			}
 		}
