@@ -48,7 +48,7 @@ namespace QwsCsComDriver
         static int Main(string[] args)
         {
             // This status is returned at the end of Main. If an exception is caught, the process
-            // exits with the status of the last call that completed.
+            // exits with UnknownError.
             StatusCode sc = 0;
 
             try
@@ -302,7 +302,7 @@ namespace QwsCsComDriver
                 // bounds the length walk below. For example, 24 × 80 = 1920.
                 if (!qws.GetSessionSize(sessionID, out row, out col))
                 {
-                    return ReportError("Error getting session size.",sc);
+                    return ReportError("Error getting session size.",StatusCode.UnknownError);
                 }
                 int screenSize;
                 screenSize = row * col;
@@ -421,7 +421,7 @@ namespace QwsCsComDriver
                 sp.Column = 1;
                 text = "Jane Sample";
                 sc = qws.Field.Search(ref sp, text);
-                System.Diagnostics.Debug.Assert(sc == StatusCode.NoSuchField, "Search text was expected to be found.");
+                System.Diagnostics.Debug.Assert(sc == StatusCode.Ok, "Search text was expected to be found.");
 
                 sp.Row = 10;
                 sp.Column = 1;
@@ -795,6 +795,7 @@ namespace QwsCsComDriver
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
+                sc = StatusCode.UnknownError;
             }
             finally
             {
